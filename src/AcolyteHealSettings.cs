@@ -136,6 +136,18 @@ namespace AcolyteHealSettings
             }
         }
 
+        private void ModifyDamageDealtRecovery(On.RoR2.Items.StealBackHealthBehaviour.orig_OnDamageDealtServer orig, StealBackHealthBehaviour self, RoR2.DamageReport damageReport)
+        {
+            // As in the grant below, the original is never called.
+            if ((!((UnityEngine.Object)self.formController) || !self.formController.inTransformation) && self.body.healthComponent.alive)
+            {
+                // Example: 100 damage dealt with the default factor of 0.065 heals 6.5 out of the
+                // recoverable health, by no more than it holds.
+                float num = damageReport.damageDealt * damageDealtHealingFactor.Value;
+                self.body.healthComponent.RegainHealthServer(num);
+            }
+        }
+
         private void ModifyDamageRecievedRecovery(On.RoR2.Items.StealBackHealthBehaviour.orig_OnTakeDamageServer orig, StealBackHealthBehaviour self, RoR2.DamageReport damageReport)
         {
             // The original handler is never called, so this grant replaces the built-in one and
