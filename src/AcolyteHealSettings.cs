@@ -139,7 +139,7 @@ namespace AcolyteHealSettings
         private void ModifyDamageDealtRecovery(On.RoR2.Items.StealBackHealthBehaviour.orig_OnDamageDealtServer orig, StealBackHealthBehaviour self, RoR2.DamageReport damageReport)
         {
             // As in the grant below, the original is never called.
-            if ((!((UnityEngine.Object)self.formController) || !self.formController.inTransformation) && self.body.healthComponent.alive)
+            if ((!self.formController || !self.formController.inTransformation) && self.body.healthComponent.alive)
             {
                 // Example: 100 damage dealt with the default factor of 0.065 heals 6.5 out of the
                 // recoverable health, by no more than it holds.
@@ -153,7 +153,7 @@ namespace AcolyteHealSettings
             // The original handler is never called, so this grant replaces the built-in one and
             // scales only by the configured factor. Nothing is granted while a transformation is
             // in progress or once the body has died.
-            if ((!((UnityEngine.Object)self.formController) || !self.formController.inTransformation) && self.body.healthComponent.alive)
+            if ((!self.formController || !self.formController.inTransformation) && self.body.healthComponent.alive)
             {
                 // Example: 200 damage taken with the default factor of 0.4 grants 80 recoverable
                 // health.
