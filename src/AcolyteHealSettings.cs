@@ -119,8 +119,7 @@ namespace AcolyteHealSettings
             {
                 // Tops the skill up to its maximum. Example: 1 of 3 stocks adds 2, and a full
                 // skill adds 0.
-                int num = skill.maxStock - skill.stock;
-                skill.AddStocksSimulated(num);
+                skill.AddStocksSimulated(skill.maxStock - skill.stock);
             }
         }
 
@@ -131,8 +130,7 @@ namespace AcolyteHealSettings
             {
                 // Adds at most one stock per skill. Example: 1 of 3 stocks adds 1, and a full
                 // skill (3 of 3) adds 0.
-                int num = Math.Min(skill.maxStock - skill.stock, 1);
-                skill.AddStocksSimulated(num);
+                skill.AddStocksSimulated(Math.Min(skill.maxStock - skill.stock, 1));
             }
         }
 
@@ -143,8 +141,7 @@ namespace AcolyteHealSettings
             {
                 // Example: 100 damage dealt with the default factor of 0.065 heals 6.5 out of the
                 // recoverable health, by no more than it holds.
-                float num = damageReport.damageDealt * damageDealtHealingFactor.Value;
-                self.body.healthComponent.RegainHealthServer(num);
+                self.body.healthComponent.RegainHealthServer(damageReport.damageDealt * damageDealtHealingFactor.Value);
             }
         }
 
@@ -157,8 +154,7 @@ namespace AcolyteHealSettings
             {
                 // Example: 200 damage taken with the default factor of 0.4 grants 80 recoverable
                 // health.
-                float num = damageReport.damageDealt * damageRecievedHealingFactor.Value;
-                self.body.healthComponent.GrantRegainableHealthServer(num);
+                self.body.healthComponent.GrantRegainableHealthServer(damageReport.damageDealt * damageRecievedHealingFactor.Value);
             }
         }
 
