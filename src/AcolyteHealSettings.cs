@@ -53,12 +53,12 @@ namespace AcolyteHealSettings
             On.RoR2.Items.StealBackHealthBehaviour.OnDamageDealtServer += ModifyDamageDealtRecovery;
             On.RoR2.Items.StealBackHealthBehaviour.OnTakeDamageServer += ModifyDamageRecievedRecovery;
             On.EntityStates.Acolyte.Backpack.BackpackActivate.OnEnter += RefreshSkillCooldowns;
-            On.EntityStates.Acolyte.Backpack.BackpackActivate.OnExit += DontTakeAwayMyRecovery2;
+            On.EntityStates.Acolyte.Backpack.BackpackActivate.OnExit += DontTakeAwayMyRecoveryOnLitanyExit;
             On.EntityStates.Acolyte.Weapon.Sacrifice.FireOrb += RefreshSkillCooldownsSacrifice;
-            On.RoR2.AcolyteBodySwapController.UnswapBodyInternal += DontTakeAwayMyRecovery;
+            On.RoR2.AcolyteBodySwapController.UnswapBodyInternal += DontTakeAwayMyRecoveryOnUnswap;
         }
 
-        private void DontTakeAwayMyRecovery2(On.EntityStates.Acolyte.Backpack.BackpackActivate.orig_OnExit orig, BackpackActivate self)
+        private void DontTakeAwayMyRecoveryOnLitanyExit(On.EntityStates.Acolyte.Backpack.BackpackActivate.orig_OnExit orig, BackpackActivate self)
         {
             // The value is read before the original exit runs, so it can be restored if the
             // original lowers it. The read happens on every peer, but only the server writes it
@@ -71,7 +71,7 @@ namespace AcolyteHealSettings
             }
         }
 
-        private void DontTakeAwayMyRecovery(On.RoR2.AcolyteBodySwapController.orig_UnswapBodyInternal orig, AcolyteBodySwapController self)
+        private void DontTakeAwayMyRecoveryOnUnswap(On.RoR2.AcolyteBodySwapController.orig_UnswapBodyInternal orig, AcolyteBodySwapController self)
         {
             // Same capture-and-restore as the backpack exit hook. The networked property is
             // written on the server only, and clients receive the value through it.
